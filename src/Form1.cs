@@ -714,7 +714,7 @@ namespace gbpcm
                     {
                         outtemp = (int)datatemp << 4;
                         frist = false;
-                        if (inPoss == (inbin.Length - 1))//last data (16n+1)
+                        if (inPoss == (inbin.Length * 2 - 1))//last data (16n+1)
                         {
                             output.Add((byte)outtemp);
                         }

@@ -112,6 +112,13 @@ namespace gbpcm.Tests
         }
 
         [Fact]
+        public void KitResamplesWithoutAnExtraByte()
+        {
+            Press("LSDJconv", WriteKit(new[] { "one" }, 0, Enumerable.Range(0, 14).Select(i => (byte)(i * 0x11)).ToArray()));
+            Assert.Equal(Padded(16, 0x02, 0x35, 0x67, 0x9A, 0xCD), File.ReadAllBytes("kit_one.bin"));
+        }
+
+        [Fact]
         public void DropPutsThePathInTheBox()
         {
             var e = form.Drop("/some/where/a.wav");
