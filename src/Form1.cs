@@ -133,7 +133,7 @@ namespace gbpcm
                 ErrMsg(3);
                 br.Close(); FS1.Close(); return;
             }
-            uint DAsz = 0;
+            long DAsz = 0;
             try
             {
                 // Scans byte by byte for the ASCII tag "data"; && stops reading at the first
@@ -182,7 +182,7 @@ namespace gbpcm
 			double convdata;
             // The empty catch below ends reading at end of stream. A data size larger than the
             // file still yields the samples read so far, but a half-gathered output sample is
-            // dropped.
+            // dropped, as is one that runs past the end of the data chunk.
             try
             {
                 while ((DAsz > 0))
@@ -218,6 +218,7 @@ namespace gbpcm
 					    convdata += ((freq != frq) ? (data[0] * conv) : data[0]);
 					    temp += freq;
 				    }
+                    if (DAsz < 0) { break; }
                     int tempd = (int)convdata;
                     // 8-bit WAV samples are unsigned 0 to 255, and keeping the top four bits gives
                     // 0 to 15. For example, 200 becomes 12.

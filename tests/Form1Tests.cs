@@ -101,6 +101,15 @@ namespace gbpcm.Tests
         }
 
         [Fact]
+        public void OutputStopsAtTheEndOfTheDataChunk()
+        {
+            // Two source frames make one output; the fifth frame is half a group, and a LIST chunk follows.
+            var wav = Wav(1, 1, 8192, 8, new byte[] { 0x80, 0x80, 0xF0, 0xF0, 0x80 }).Concat(Encoding.ASCII.GetBytes("LIST\x04\0\0\0INFO"));
+            Press("FileOutput", WriteWav(wav.ToArray()));
+            Assert.Equal(Padded(16, 0x8F), File.ReadAllBytes("snd.pcm"));
+        }
+
+        [Fact]
         public void KitSplitsSamplesAsTheyAre()
         {
             Check("radioButton5", true);
