@@ -715,10 +715,6 @@ namespace gbpcm
                     {
                         outtemp = (int)datatemp << 4;
                         frist = false;
-                        if (inPoss == (inbin.Length * 2 - 1))//last data (16n+1)
-                        {
-                            output.Add((byte)outtemp);
-                        }
                     }
                     else
                     {
@@ -732,6 +728,10 @@ namespace gbpcm
                     datatemp = 0;
                 }
                 n++;
+            }
+            if (!frist)//last data (16n+1)
+            {
+                output.Add((byte)outtemp);
             }
             // Same padding rules as in Convert.
             if (align16)
