@@ -51,7 +51,7 @@ namespace gbpcm
 
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void FileRef_Click(object sender, System.EventArgs e)
 		{
             openFileDialog1.FileName = "";
             openFileDialog1.Title = "Source Wave File";
@@ -63,7 +63,7 @@ namespace gbpcm
             }
 		}
 
-        private void button2_Click(object sender, EventArgs e)
+        private void FilePlay_Click(object sender, EventArgs e)
         {
             if (File.Exists(textBox1.Text) && (Path.GetExtension(textBox1.Text).ToLower() != ".kit"))
             {
@@ -353,7 +353,7 @@ namespace gbpcm
             FileInfo FI = new FileInfo(outFN);
             textBox2.Text += "Output Size  :" + FI.Length.ToString() + "bytes\r\n";
         }
-		private void button3_Click(object sender, System.EventArgs e)
+		private void FileOutput_Click(object sender, System.EventArgs e)
 		{
             if (!File.Exists(textBox1.Text))
             {
@@ -881,7 +881,7 @@ namespace gbpcm
             this.FileRef.TabIndex = 1;
             this.FileRef.Text = "Ref.";
             this.FileRef.UseVisualStyleBackColor = true;
-            this.FileRef.Click += new System.EventHandler(this.button1_Click);
+            this.FileRef.Click += new System.EventHandler(this.FileRef_Click);
             // 
             // groupBox1
             // 
@@ -1003,7 +1003,7 @@ namespace gbpcm
             this.FilePlay.TabIndex = 7;
             this.FilePlay.Text = "Play";
             this.FilePlay.UseVisualStyleBackColor = true;
-            this.FilePlay.Click += new System.EventHandler(this.button2_Click);
+            this.FilePlay.Click += new System.EventHandler(this.FilePlay_Click);
             // 
             // openFileDialog1
             // 
@@ -1017,7 +1017,7 @@ namespace gbpcm
             this.FileOutput.TabIndex = 8;
             this.FileOutput.Text = "Output";
             this.FileOutput.UseVisualStyleBackColor = true;
-            this.FileOutput.Click += new System.EventHandler(this.button3_Click);
+            this.FileOutput.Click += new System.EventHandler(this.FileOutput_Click);
             // 
             // textBox2
             // 
