@@ -692,13 +692,12 @@ namespace gbpcm
             double conv = (double)outRate / inRate;
             double convtemp = 0;
             int n = 1;
-            int inPoss = 0;
             double datatemp = 0;
-            bool frist = true;
+            bool first = true;
             int outtemp = 0;
-            for (inPoss = 0; inPoss < inbin.Length * 2; inPoss++)
+            for (int inPos = 0; inPos < inbin.Length * 2; inPos++)
             {
-                datatemp += ((inPoss & 1) == 0) ? (inbin[inPoss / 2] >> 4) : (inbin[inPoss / 2] & 0xF);
+                datatemp += ((inPos & 1) == 0) ? (inbin[inPos / 2] >> 4) : (inbin[inPos / 2] & 0xF);
                 // convtemp gains outRate / inRate per input, and each time it reaches 1 an output
                 // is made. From 11468 to 4096 Hz (0.357) that is one output per two or three
                 // inputs.
@@ -711,17 +710,17 @@ namespace gbpcm
                     if (datatemp > 15) { datatemp = 15; }
                     if (datatemp < 0) { datatemp = 0; }
                     // The first of a pair goes to the high nibble, the second to the low nibble.
-                    if (frist)
+                    if (first)
                     {
                         outtemp = (int)datatemp << 4;
-                        frist = false;
+                        first = false;
                     }
                     else
                     {
                         outtemp = outtemp | (int)datatemp;
                         if (end00 && outtemp == 0) { outtemp = 1; }
                         output.Add((byte)outtemp);
-                        frist = true;
+                        first = true;
                     }
                     convtemp--;
                     n = 0;
@@ -729,7 +728,7 @@ namespace gbpcm
                 }
                 n++;
             }
-            if (!frist)//last data (16n+1)
+            if (!first)//last data (16n+1)
             {
                 output.Add((byte)outtemp);
             }
